@@ -1,0 +1,9 @@
+namespace SystemDialogs
+{
+    /// <summary>
+    /// A custom button instance (not radio button).
+    /// </summary>
+    public class TaskDialogCustomButton : TaskDialogCustomButtonBase
+    {
+    }
+}
