@@ -36,7 +36,7 @@ namespace SystemDialogs
 					var b = new TASKDIALOG_BUTTON()
 					{
 						pszButtonText = managedButton.Text,
-						nButtonID = (short)managedButton.ID
+						nButtonID = (int)managedButton.ID
 					};
 					// fDeleteOld is false because newly allocated memory holds no earlier strings
 					// to free.

@@ -12,7 +12,7 @@ namespace SystemDialogs.Native
         /// Marshaled once per custom or radio button. The ID is the value reported back when that
         /// button is chosen.
         /// </summary>
-        public short nButtonID;
+        public int nButtonID;
 
         [MarshalAs(UnmanagedType.LPWStr)]
         public string pszButtonText;
