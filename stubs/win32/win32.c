@@ -29,7 +29,7 @@ typedef HRESULT (*CALLBACK)(void *hwnd, uint32_t notification, intptr_t wParam, 
 #define IDCANCEL 2
 #define TIMER_MS 200
 
-enum { TDF_ENABLE_HYPERLINKS = 0x1, TDF_USE_HICON_MAIN = 0x2, TDF_USE_HICON_FOOTER = 0x4,
+enum { TDF_ENABLE_HYPERLINKS = 0x1, TDF_USE_HICON_MAIN = 0x2,
        TDF_EXPAND_FOOTER_AREA = 0x40, TDF_EXPANDED_BY_DEFAULT = 0x80, TDF_VERIFICATION_FLAG_CHECKED = 0x100,
        TDF_SHOW_PROGRESS_BAR = 0x200, TDF_SHOW_MARQUEE_PROGRESS_BAR = 0x400, TDF_CALLBACK_TIMER = 0x800 };
 enum { TDN_CREATED = 0, TDN_NAVIGATED = 1, TDN_BUTTON_CLICKED = 2, TDN_HYPERLINK_CLICKED = 3, TDN_TIMER = 4,
@@ -217,12 +217,10 @@ static void print_dialog(DIALOG *d)
         printf("default button: %d\n", d->default_button);
     if (d->verification)
         printf("[%c] %s\n", d->checked ? 'x' : ' ', d->verification);
-    if (d->footer)
-        printf("footer: %s", d->footer);
     if (d->footer && d->footer_icon)
-        printf(" (icon: %ld%s)", (long)d->footer_icon, d->flags & TDF_USE_HICON_FOOTER ? " (handle)" : "");
-    if (d->footer)
-        printf("\n");
+        printf("footer: %s (icon: %ld)\n", d->footer, (long)d->footer_icon);
+    else if (d->footer)
+        printf("footer: %s\n", d->footer);
     if (d->flags & TDF_EXPAND_FOOTER_AREA)
         print_expanded(d);
     fflush(stdout);
