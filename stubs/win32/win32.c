@@ -299,13 +299,13 @@ static int read_line(INPUT *in, int wait_ms, char *line)
     for (;;) {
         char *end = memchr(in->buf, '\n', in->len);
         if (end || in->len == sizeof in->buf || (in->eof && in->len)) {
-            size_t n = end ? (size_t)(end - in->buf) : in->len;
+            size_t n = end ? (size_t)(end - in->buf) : in->len, used = end ? n + 1 : n;
             memcpy(line, in->buf, n);
             line[n] = 0;
             if (n && line[n - 1] == '\r')
                 line[n - 1] = 0;
-            in->len -= end ? n + 1 : n;
-            memmove(in->buf, in->buf + (end ? n + 1 : n), in->len);
+            in->len -= used;
+            memmove(in->buf, in->buf + used, in->len);
             return 1;
         }
         if (in->eof)
