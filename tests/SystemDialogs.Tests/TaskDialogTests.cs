@@ -41,6 +41,8 @@ namespace SystemDialogs.Tests
             dup2(standardOutput, 1);
             close(standardOutput);
             printed = File.ReadAllText(outputFile);
+            File.Delete(inputFile);
+            File.Delete(outputFile);
             Assert.True(closed, "the dialog did not close");
             return dialog.Result;
         }
