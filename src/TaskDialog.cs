@@ -706,6 +706,7 @@ namespace SystemDialogs
                 return new TaskDialogResult
                 {
                     ButtonResult = (TaskDialogButtonID)nativeButton,
+                    RadioButtonResult = (TaskDialogButtonID)nativeRadioButton,
                     VerificationFlagChecked = verificationCheck
                 };
             }

@@ -82,7 +82,12 @@ namespace SystemDialogs
 		{
 			foreach (var ptr in _nativePtrs)
 			{
-				Marshal.DestroyStructure(ptr, typeof(TASKDIALOG_BUTTON));
+				for (var i = 0; i < NativeArrayLength; i++)
+				{
+					Marshal.DestroyStructure(
+						System.IntPtr.Add(ptr, i * Marshal.SizeOf(typeof(TASKDIALOG_BUTTON))),
+						typeof(TASKDIALOG_BUTTON));
+				}
 				Marshal.FreeHGlobal(ptr);
 			}
 			_nativePtrs.Clear();

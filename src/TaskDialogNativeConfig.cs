@@ -52,10 +52,11 @@ namespace SystemDialogs
 
 		protected virtual void Dispose(bool disposing)
 		{
-			// Frees the config block and then both button arrays. Call this only after native use
-			// of Handle has ended.
+			// Frees the config block with its marshaled strings and then both button arrays. Call
+			// this only after native use of Handle has ended.
 			if (Handle != System.IntPtr.Zero)
 			{
+				Marshal.DestroyStructure(Handle, typeof(TASKDIALOGCONFIG));
 				Marshal.FreeHGlobal(Handle);
 				Handle = System.IntPtr.Zero;
 			}

@@ -20,8 +20,8 @@ namespace SystemDialogs
         #region Send Message Methods
 
         /// <summary>
-        /// Every message is posted, not sent. Calls return before the dialog handles them, and the
-        /// result only reports whether the message was queued.
+        /// Every message but the element texts is posted, not sent. Those calls return before the
+        /// dialog handles them, and the result only reports whether the message was queued.
         /// </summary>
         private bool PostMessage(TDM Msg)
         {
@@ -45,14 +45,14 @@ namespace SystemDialogs
         }
         /// <summary>
         /// wParam carries the element to change as its TDE value, for example MAIN_INSTRUCTION as
-        /// 3.
+        /// 3. Sent, not posted, so the dialog reads the text before its marshaled copy is freed.
         /// </summary>
-        private bool PostMessage(
+        private void SendMessage(
             TDM Msg, 
             TDE wParam, 
             [MarshalAs(UnmanagedType.LPWStr)] string lParam)
         {
-            return NativeMethods.PostMessage(
+            NativeMethods.SendMessage(
                 this.Handle,
                 (uint)Msg,
                 (System.IntPtr)(int)(uint)wParam,
@@ -99,7 +99,7 @@ namespace SystemDialogs
         /// <param name="text">Text to display.</param>
         public void SetMainInstruction(string text)
         {
-            this.PostMessage(TDM.SET_ELEMENT_TEXT, TDE.MAIN_INSTRUCTION, text);
+            this.SendMessage(TDM.SET_ELEMENT_TEXT, TDE.MAIN_INSTRUCTION, text);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace SystemDialogs
         /// <param name="text">Text to display.</param>
         public void SetContentText(string text)
         {
-            this.PostMessage(TDM.SET_ELEMENT_TEXT, TDE.CONTENT, text);
+            this.SendMessage(TDM.SET_ELEMENT_TEXT, TDE.CONTENT, text);
         }
 
         /// <summary>

@@ -59,10 +59,11 @@ namespace SystemDialogs.Native
             System.IntPtr lParam);
 
         /// <summary>
-        /// Marshals the string for the duration of the call only.
+        /// Marshals the string for the duration of the call only, so it is sent, not posted: the
+        /// call returns once the dialog has handled the message and read the string.
         /// </summary>
         [DllImport("User32")]
-        public static extern bool PostMessage(
+        public static extern System.IntPtr SendMessage(
             System.IntPtr hWnd,
             uint Msg,
             System.IntPtr wParam,

@@ -1,8 +1,9 @@
 /* Stand-in for the Windows task dialog (comctl32's TaskDialog and TaskDialogIndirect, user32's
- * PostMessage) so that SystemDialogs runs on Linux. It is not a rebuilt common-controls library:
- * the dialog is printed as text to standard output, and the user is whoever writes to standard
- * input, or to the file named by TASKDIALOG_INPUT, one action a line:
- *   <number>   press the button with that ID, if it is shown and enabled
+ * PostMessage and SendMessage) so that SystemDialogs runs on Linux. It is not a rebuilt
+ * common-controls library: the dialog is printed as text to standard output, and the user is
+ * whoever writes to standard input, or to the file named by TASKDIALOG_INPUT, one action a line:
+ *   <number>   press the button with that ID, if it is shown and enabled, or select the radio
+ *              button with that ID
  *   check      toggle the verification box
  *   help       press F1
  *   link URL   click the hyperlink whose target is URL (only with hyperlinks enabled)
@@ -62,7 +63,7 @@ typedef struct {
 #pragma pack(pop)
 
 typedef struct { int id, enabled; char *text; } BUTTON;
-typedef struct { uint32_t msg; intptr_t wParam, lParam; } MESSAGE;
+typedef struct { uint32_t msg; intptr_t wParam, lParam; char *text; } MESSAGE;
 typedef struct { int fd, eof; size_t len; char buf[4096]; } INPUT;
 
 /* One open dialog; the hwnd handed to the callback points at it. */
@@ -261,11 +262,13 @@ static void drain(DIALOG *d)
                 b->enabled = m.lParam != 0;
             break;
         case TDM_SET_ELEMENT_TEXT: {
+            /* A posted message carries only the pointer: the text is read now, as Windows reads it. */
             char **element[] = { &d->content, &d->expanded, &d->footer, &d->instruction };
+            char *text = m.text ? m.text : utf8((const WCHAR *)m.lParam);
             if ((size_t)m.wParam < sizeof element / sizeof *element)
-                free(*element[m.wParam]), *element[m.wParam] = (char *)m.lParam;
+                free(*element[m.wParam]), *element[m.wParam] = text;
             else
-                free((char *)m.lParam);
+                free(text);
             break;
         }
         case TDM_SET_PROGRESS_BAR_RANGE:
@@ -325,7 +328,10 @@ static void act(DIALOG *d, char *line)
 {
     char *end;
     long id = strtol(line, &end, 10);
-    if (end != line && !*end) {
+    if (end != line && !*end && find(d->radios, d->nradios, (int)id)) {
+        d->radio = (int)id;
+        print_dialog(d);
+    } else if (end != line && !*end) {
         press(d, (int)id);
     } else if (!strcmp(line, "check") && d->verification) {
         d->checked = !d->checked;
@@ -385,8 +391,7 @@ static int run(DIALOG *d)
     if (file.fd >= 0)
         close(file.fd);
     for (size_t i = d->head; i < d->count; i++)
-        if (d->queue[i].msg == TDM_SET_ELEMENT_TEXT)
-            free((char *)d->queue[i].lParam);
+        free(d->queue[i].text);
     free(d->queue);
     clear_page(d);
     pthread_mutex_destroy(&d->lock);
@@ -425,18 +430,29 @@ HRESULT TaskDialogIndirect(const TASKDIALOGCONFIG *pTaskConfig, int32_t *pnButto
     return S_OK;
 }
 
-/* Queues the message for the dialog that hWnd points at; run handles it once the callback returns. */
-int32_t PostMessage(void *hWnd, uint32_t Msg, intptr_t wParam, intptr_t lParam)
+static void queue(DIALOG *d, MESSAGE m)
 {
-    DIALOG *d = hWnd;
-    if (Msg == TDM_SET_ELEMENT_TEXT)
-        lParam = (intptr_t)utf8((const WCHAR *)lParam);
     pthread_mutex_lock(&d->lock);
     if (d->count == d->capacity) {
         d->capacity = d->capacity ? 2 * d->capacity : 16;
         d->queue = realloc(d->queue, d->capacity * sizeof *d->queue);
     }
-    d->queue[d->count++] = (MESSAGE){ Msg, wParam, lParam };
+    d->queue[d->count++] = m;
     pthread_mutex_unlock(&d->lock);
+}
+
+/* Queues the message for the dialog that hWnd points at; run handles it once the callback returns. */
+int32_t PostMessage(void *hWnd, uint32_t Msg, intptr_t wParam, intptr_t lParam)
+{
+    queue(hWnd, (MESSAGE){ Msg, wParam, lParam, NULL });
     return 1;
+}
+
+/* Reads an element text before it returns, as a sent message is handled before SendMessage
+ * returns; the dialog shows the change when run next handles its queue. */
+intptr_t SendMessage(void *hWnd, uint32_t Msg, intptr_t wParam, intptr_t lParam)
+{
+    char *text = Msg == TDM_SET_ELEMENT_TEXT ? utf8((const WCHAR *)lParam) : NULL;
+    queue(hWnd, (MESSAGE){ Msg, wParam, lParam, text });
+    return 0;
 }

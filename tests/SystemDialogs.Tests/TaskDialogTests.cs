@@ -59,6 +59,7 @@ namespace SystemDialogs.Tests
                 return new TaskDialogResult
                 {
                     ButtonResult = (TaskDialogButtonID)button,
+                    RadioButtonResult = (TaskDialogButtonID)radioButton,
                     VerificationFlagChecked = verification
                 };
             }
@@ -108,9 +109,10 @@ namespace SystemDialogs.Tests
             dialog.RadioButtons.Add(new TaskDialogCustomButton { Text = "Full", ID = TaskDialogButtonID.Custom3 });
             dialog.RadioButtons.Add(new TaskDialogCustomButton { Text = "Changes", ID = TaskDialogButtonID.Custom4 });
 
-            var result = Run("check\n102\n", () => ShowWithoutOwner(dialog), out string printed);
+            var result = Run("check\n104\n102\n", () => ShowWithoutOwner(dialog), out string printed);
 
             Assert.Equal(TaskDialogButtonID.Custom2, result.ButtonResult);
+            Assert.Equal(TaskDialogButtonID.Custom4, result.RadioButtonResult);
             Assert.True(result.VerificationFlagChecked);
             Assert.StartsWith(
                 "=== Backup\nicon: 65535\nBack up now?\n3 files changed.\n[+] Show files\n" +
@@ -196,8 +198,15 @@ namespace SystemDialogs.Tests
                 var window = (TaskDialogWindow)s;
                 window.SetProgressRange(10, 50);
                 window.SetProgressPosition(30);
-                window.SetMainInstruction("Copying");
-                window.SetContentText("file.txt");
+                window.SetMainInstruction(string.Concat("Copy", "ing"));
+                window.SetContentText(string.Concat("file", ".txt"));
+                // The dialog reads the texts once this handler returns. By then the program may
+                // have collected the strings, which nothing else holds, and reused their memory.
+                GC.Collect();
+                for (int i = 0; i < 1000000; i++)
+                {
+                    GC.KeepAlive(new string('-', 8));
+                }
                 window.EnableButton(TaskDialogButtonID.Custom1, false);
                 window.SetMarqueeProgressBar(true);
                 window.SetProgressBarMarquee(true, 30);
