@@ -328,11 +328,11 @@ static void act(DIALOG *d, char *line)
 {
     char *end;
     long id = strtol(line, &end, 10);
-    if (end != line && !*end && find(d->radios, d->nradios, (int)id)) {
-        d->radio = (int)id;
-        print_dialog(d);
-    } else if (end != line && !*end) {
-        press(d, (int)id);
+    if (end != line && !*end) {
+        if (find(d->radios, d->nradios, (int)id))
+            d->radio = (int)id, print_dialog(d);
+        else
+            press(d, (int)id);
     } else if (!strcmp(line, "check") && d->verification) {
         d->checked = !d->checked;
         print_dialog(d);
