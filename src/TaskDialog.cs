@@ -387,8 +387,7 @@ namespace SystemDialogs
             {
                 // Reads the stored pointer back as a common icon ID. The result only has meaning
                 // when MainIcon was set last, not MainIconCustom.
-                return (TaskDialogCommonIcon)(int)
-                    (System.IntPtr)_taskDialogConfig.hMainIcon;
+                return (TaskDialogCommonIcon)(int)_taskDialogConfig.hMainIcon;
             }
             set
             {
@@ -407,8 +406,7 @@ namespace SystemDialogs
         {
             get
             {
-                return (TaskDialogCommonIcon)(int)
-                    (System.IntPtr)_taskDialogConfig.hFooterIcon;
+                return (TaskDialogCommonIcon)(int)_taskDialogConfig.hFooterIcon;
             }
             set
             {

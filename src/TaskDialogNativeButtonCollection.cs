@@ -59,7 +59,6 @@ namespace SystemDialogs
 				// If marshaling fails partway, the block is freed here and the error rethrown; it
 				// was not yet in _nativePtrs.
 				Marshal.FreeHGlobal(arrayHandle);
-				arrayHandle = System.IntPtr.Zero;
 				throw;
 			}
 		}

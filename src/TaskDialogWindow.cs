@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices;
 using SystemDialogs.Native;
 
 namespace SystemDialogs
@@ -50,12 +49,12 @@ namespace SystemDialogs
         private void SendMessage(
             TDM Msg, 
             TDE wParam, 
-            [MarshalAs(UnmanagedType.LPWStr)] string lParam)
+            string lParam)
         {
             NativeMethods.SendMessage(
                 this.Handle,
                 (uint)Msg,
-                (System.IntPtr)(int)(uint)wParam,
+                (System.IntPtr)(int)wParam,
                 lParam);
         }
 
@@ -79,7 +78,7 @@ namespace SystemDialogs
             // Packs the range into lParam with the maximum in the high word and the minimum in the
             // low word. For example, 0 and 100 give 0x00640000.
             var range =
-                ((int)(maxValue << 16)) | ((int)(short)minValue);
+                (maxValue << 16) | (int)minValue;
             this.PostMessage(TDM.SET_PROGRESS_BAR_RANGE, System.IntPtr.Zero, (System.IntPtr)range);
         }
 
@@ -90,7 +89,7 @@ namespace SystemDialogs
         public void SetProgressPosition(short value)
         {
             // The position goes in wParam; lParam is unused.
-            this.PostMessage(TDM.SET_PROGRESS_BAR_POS, (System.IntPtr)(int)value);
+            this.PostMessage(TDM.SET_PROGRESS_BAR_POS, (System.IntPtr)value);
         }
 
         /// <summary>
