@@ -646,17 +646,17 @@ namespace SystemDialogs
           {
             // The Windows collection is only read on the application's dispatcher thread. Called
             // from any other thread, the dialog gets no owner.
-            var activeForm =
+            var ownerWindow =
                 Application.Current.Dispatcher.Equals(System.Windows.Threading.Dispatcher.CurrentDispatcher)
                     ? Application.Current?.Windows
                         .Cast<Window>()
                         .LastOrDefault(window => window.HasContent)
                     : null;
-            if (activeForm == null)
+            if (ownerWindow == null)
             {
               return System.IntPtr.Zero;
             }
-            var windowInteropHelper = new WindowInteropHelper(activeForm);
+            var windowInteropHelper = new WindowInteropHelper(ownerWindow);
             // EnsureHandle creates the HWND if the window has not been shown yet, so an owner
             // window found here always yields a nonzero handle.
             return windowInteropHelper.EnsureHandle();

@@ -33,14 +33,14 @@ namespace SystemDialogs
 				var elementHandle = arrayHandle;
 				foreach (var managedButton in managedButtons)
 				{
-					var b = new TASKDIALOG_BUTTON()
+					var nativeButton = new TASKDIALOG_BUTTON()
 					{
 						pszButtonText = managedButton.Text,
 						nButtonID = (int)managedButton.ID
 					};
 					// fDeleteOld is false because newly allocated memory holds no earlier strings
 					// to free.
-					Marshal.StructureToPtr(b, elementHandle, false);
+					Marshal.StructureToPtr(nativeButton, elementHandle, false);
 					elementHandle =
 						System.IntPtr.Add(
 							elementHandle,

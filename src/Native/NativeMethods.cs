@@ -45,7 +45,7 @@ namespace SystemDialogs.Native
         public static extern HR TaskDialogIndirect(
             System.IntPtr pTaskConfig, 
             out int pnButton, 
-            out int nRadioButton,
+            out int pnRadioButton,
             out bool pfVerificationFlagChecked);
 
         /// <summary>
